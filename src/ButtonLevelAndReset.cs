@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ButtonLevelAndReset : MonoBehaviour
+{
+    /// <summary>
+    /// Index passed to SelectManager.OnClickLevel; set per button instance in the scene.
+    /// </summary>
+    public int level = 0;
+    public int reset = 0;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+    
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+    
+    }
+
+    public void OnClickLevel()
+    {
+        GameObject game_object = GameObject.FindGameObjectWithTag("SelectManager");
+        SelectManager select_manager = game_object.GetComponent<SelectManager>();
+        select_manager.OnClickLevel(level);
+    }
+
+    public void OnClickReset()
+    {
+        GameObject game_object = GameObject.FindGameObjectWithTag("SelectManager");
+        SelectManager select_manager = game_object.GetComponent<SelectManager>();
+        select_manager.OnClickReset(reset);
+        // The reset button hides itself after firing, so each reset can be triggered only once
+        // until something reactivates it.
+        this.gameObject.SetActive(false);
+    }
+}
