@@ -59,6 +59,16 @@ public partial class ProjectManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// The level's data as GameManager reads it, decrypted from the table that LevelCreator's log
+	/// lines fill.
+	/// </summary>
+	public string GetLevelData(int level){
+
+		return Encryption(LevelData.Levels[level], true);
+
+	}
+
+	/// <summary>
 	/// Clears the paused game and its counters for one level; the best score is left as it is.
 	/// </summary>
 	public void LevelReset(int level){
