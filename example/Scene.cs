@@ -22,7 +22,10 @@ public static class Scene
         Player.Frame();
     }
 
-    public static GameObject Find(string name) => Player.SceneObjects().First(o => o.name == name);
+    // The first object of the scene whose path ends with the given names, as "PanelGame/TextLevel".
+    public static GameObject Find(string path) => Player.SceneObjects().First(o => ("/" + Path(o.transform)).EndsWith("/" + path));
+
+    public static string Path(Transform transform) => (transform.parent == null ? "" : Path(transform.parent) + "/") + transform.name;
 
     static GameObject Add(Transform parent, string name, params Type[] components)
     {

@@ -25,9 +25,7 @@ public static class View
 
     // The button on screen whose path ends with the given names; the one drawn last when several do.
     public static Button Button(string path) =>
-        Show(_ => { }).LastOrDefault(b => ("/" + Path(b.transform)).EndsWith("/" + path));
-
-    static string Path(Transform transform) => (transform.parent == null ? "" : Path(transform.parent) + "/") + transform.name;
+        Show(_ => { }).LastOrDefault(b => ("/" + Scene.Path(b.transform)).EndsWith("/" + path));
 
     static void Print(GameObject gameObject, string indent, List<Button> buttons, Action<string> print)
     {
