@@ -60,6 +60,13 @@ public abstract class Launch
         return output.ToString();
     }
 
+    // Best scores for those levels (0-based), as if cleared: 1000 plus the level.
+    protected static void Clear(int first, int last)
+    {
+        for (var level = first; level <= last; level++)
+            PlayerPrefs.SetInt(Data.KEY_BESTSCORES + level, 1000 + level);
+    }
+
     protected static void OpenSelect()
     {
         Click("ButtonPlay");

@@ -3,12 +3,6 @@ using Xunit;
 
 public class ResultTests : Launch
 {
-    static void Clear(int first, int last)
-    {
-        for (var level = first; level <= last; level++)
-            PlayerPrefs.SetInt(Data.KEY_BESTSCORES + level, 1000);
-    }
-
     static void ClearLevel(int number)
     {
         OpenLevel(number);

@@ -5,12 +5,6 @@ using Xunit;
 
 public class SelectTests : Launch
 {
-    static void Clear(int first, int last)
-    {
-        for (var level = first; level <= last; level++)
-            PlayerPrefs.SetInt(Data.KEY_BESTSCORES + level, 1000 + level);
-    }
-
     // A paused game of level 1 with one pair taken, then back to the select.
     static void LeavePausedGame()
     {
