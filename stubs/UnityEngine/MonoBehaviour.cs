@@ -65,7 +65,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float timeScale = 1;
-        public static float time => (float)Player.time;
     }
 
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }

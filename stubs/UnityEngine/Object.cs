@@ -114,8 +114,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
         // What Instantiate copies from the original; remap turns references into the clone's own.
         internal virtual void CopyFrom(Component source, Func<Object, Object> remap) { }

@@ -16,7 +16,8 @@ namespace UnityEngine
         internal static bool loaded, backKey;
         internal static int frameCount;
         internal static double time, unscaledTime;
-        public static bool paused, quitting;
+        internal static bool paused;
+        public static bool quitting;
 
         // Every object of the scene, parents before children in sibling order; prefabs are not in it.
         public static IEnumerable<GameObject> SceneObjects() => roots.ToList().SelectMany(Tree);
