@@ -9,7 +9,8 @@ using UnityEngine.UI;
 
 Scene.Start();
 var shown = new List<Button>();
-Console.WriteLine("Commands: show, click X, wait S, back, pause, resume, create, quit.");
+const string Help = "Commands: show, click X (a number of the last show, or a button's name), wait S, back, pause, resume, create, quit.";
+Console.WriteLine(Help);
 string line;
 while (!Player.quitting && (line = Console.ReadLine()) != null)
 {
@@ -47,7 +48,7 @@ while (!Player.quitting && (line = Console.ReadLine()) != null)
             Player.Quit();
             break;
         default:
-            Console.WriteLine("Commands: show, click X (a number of the last show, or a button's name), wait S, back, pause, resume, create, quit.");
+            Console.WriteLine(Help);
             break;
     }
 }
