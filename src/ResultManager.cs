@@ -138,10 +138,10 @@ public class ResultManager : MonoBehaviour {
 		var unlock = true;
 
 		// The last level of a page, such as 19 or 39, lets the player move on only once all 20
-		// levels on that page are cleared.
+		// levels on that page are cleared; the last level of all has no next one.
 		if(((Data.Instance.level + 1) % 20) == 0){
 			var top = (level / 20) * 20;
-			unlock = ProjectManagerScript.GetClearCount(top) >= 20;
+			unlock = ProjectManagerScript.GetClearCount(top) >= 20 && level + 1 < Data.QUESTION;
 		}
 		ButtonNext_en.interactable = unlock;
 		ButtonNext_ja.interactable = unlock;

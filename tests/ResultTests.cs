@@ -40,7 +40,7 @@ public class ResultTests : Launch
     }
 
     [Fact]
-    public void R2_ClearingAllLevelsRaisesTheEnding()
+    public void R2_ClearingAllLevelsRaisesTheEndingAndTheLastLevelHasNoNext()
     {
         Clear(0, 0);
         Clear(2, 99);
@@ -50,5 +50,24 @@ public class ResultTests : Launch
         Assert.Contains("open market://details?id=", Output(() => Click("PanelEnding/ButtonApp")));
         Click("PanelEnding/ButtonClose");
         Assert.False(Shown("PanelEnding"));
+
+        Click("ButtonSelect_en");
+        Player.Wait(1);
+        for (var page = 1; page < 5; page++)
+        {
+            Click("ButtonLevelUp");
+            Player.Wait(1);
+        }
+        Assert.True(Player.Press(LevelButton(100)));
+        Player.Wait(5);
+        TakeAll();
+        Click("ButtonGiveup");
+        Player.Wait(10);
+        Click("PanelEnding/ButtonClose");
+        Assert.Equal("100", TextOf("PanelResult/TextLevel"));
+        Assert.False(Pressable("ButtonNext_en"));
+        Click("ButtonSelect_en");
+        Player.Wait(1);
+        Assert.Equal(Data.PANEL_SELECT, Data.Instance.panel);
     }
 }
