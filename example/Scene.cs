@@ -23,9 +23,12 @@ public static class Scene
     }
 
     // The first object of the scene whose path ends with the given names, as "PanelGame/TextLevel".
-    public static GameObject Find(string path) => Player.SceneObjects().First(o => ("/" + Path(o.transform)).EndsWith("/" + path));
+    public static GameObject Find(string path) => Player.SceneObjects().First(o => At(o.transform, path));
 
-    public static string Path(Transform transform) => (transform.parent == null ? "" : Path(transform.parent) + "/") + transform.name;
+    // Whether the object's path ends with the given names.
+    public static bool At(Transform transform, string path) => ("/" + Path(transform)).EndsWith("/" + path);
+
+    static string Path(Transform transform) => (transform.parent == null ? "" : Path(transform.parent) + "/") + transform.name;
 
     static GameObject Add(Transform parent, string name, params Type[] components)
     {

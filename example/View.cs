@@ -25,7 +25,7 @@ public static class View
 
     // The button on screen whose path ends with the given names; the one drawn last when several do.
     public static Button Button(string path) =>
-        Show(_ => { }).LastOrDefault(b => ("/" + Scene.Path(b.transform)).EndsWith("/" + path));
+        Show(_ => { }).LastOrDefault(b => Scene.At(b.transform, path));
 
     static void Print(GameObject gameObject, string indent, List<Button> buttons, Action<string> print)
     {

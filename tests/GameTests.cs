@@ -27,7 +27,7 @@ public class GameTests : Launch
         Player.Wait(1);
         Assert.InRange(Tiles().Count, 1, 35);
         Player.Wait(3);
-        var data = Find("ProjectManager").GetComponent<ProjectManager>().GetLevelData(0);
+        var data = Project.GetLevelData(0);
         Assert.Equal(Enumerable.Range(0, 36).Select(i => data.Substring(9 + 8 * i, 3)).OrderBy(c => c),
             Tiles().Select(t => t.name.Substring(0, 2) + "0").OrderBy(c => c));
         Assert.Equal(("1", "0", "3", "3"), (TextOf("PanelGame/TextLevel"), TextOf("PanelGame/TextScore"), TextOf("TextHint"), TextOf("TextUndo")));
@@ -194,7 +194,8 @@ public class GameTests : Launch
             Restart();
             OpenLevel(level);
             var copies = new int[700];
-            var tiles = Enumerable.Range(0, 36).Select(i => Find("ProjectManager").GetComponent<ProjectManager>().GetLevelData(level - 1).Substring(4 + 8 * i, 8))
+            var data = Project.GetLevelData(level - 1);
+            var tiles = Enumerable.Range(0, 36).Select(i => data.Substring(4 + 8 * i, 8))
                 .Select(r => (x: int.Parse(r.Substring(0, 2)), y: int.Parse(r.Substring(2, 2)), z: r[4] - '0', name: (int.Parse(r.Substring(5)) + copies[int.Parse(r.Substring(5))]++).ToString()))
                 .ToList();
             for (var state = 0; state < 2; state++, TakeAll())

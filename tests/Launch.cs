@@ -38,6 +38,7 @@ public abstract class Launch
     }
 
     protected static GameObject Find(string path) => Scene.Find(path);
+    protected static ProjectManager Project => Find("ProjectManager").GetComponent<ProjectManager>();
     protected static string TextOf(string path) => Find(path).GetComponent<Text>().text;
     protected static bool Shown(string path) => Find(path).activeInHierarchy;
     protected static bool Pressable(string path) => Find(path).GetComponent<Button>() is var b && b.enabled && b.interactable;

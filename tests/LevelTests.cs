@@ -3,8 +3,6 @@ using Xunit;
 
 public class LevelTests : Launch
 {
-    static ProjectManager Project => Find("ProjectManager").GetComponent<ProjectManager>();
-
     [Fact]
     public void EveryLevelDecryptsToTimeFloorAnd36Tiles()
     {

@@ -73,8 +73,7 @@ public class SelectTests : Launch
         Click("ButtonAssist");
 
         Restart();
-        Click("ButtonPlay");
-        Player.Wait(1);
+        OpenSelect();
         Assert.Equal(tints[0], Find("ButtonAssist").GetComponent<Image>().color);
         Assert.True(Player.Press(LevelButton(1)));
         Player.Wait(5);
