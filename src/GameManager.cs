@@ -237,7 +237,7 @@ public class GameManager : MonoBehaviour
                                 nexts1.Add(i + 1);
                             }
 
-                            if (j > 1)
+                            if (j > 0)
                             {
                                 nexts3.Add(k + 1);
                                 nexts2.Add(j - 1);
@@ -258,7 +258,7 @@ public class GameManager : MonoBehaviour
                                 }
                             }
 
-                            if (j < max2 - 2)
+                            if (j < max2 - 1)
                             {
                                 nexts3.Add(k + 1);
                                 nexts2.Add(j + 1);
@@ -492,6 +492,7 @@ public class GameManager : MonoBehaviour
     {
         while (true)
         {
+            yield return new WaitForSeconds(1f);
             Data.Instance.time += 1;
             UpdateTime();
             // Data.Instance.time counts elapsed seconds up towards the level limit; the loop ends
@@ -502,8 +503,6 @@ public class GameManager : MonoBehaviour
             {
                 break;
             }
-
-            yield return new WaitForSeconds(1f);
         }
 
         ProjectManagerScript.PlayeEffect(Data.EFFECT_TIME);
@@ -612,7 +611,7 @@ public class GameManager : MonoBehaviour
         // panel shown as a loss.
         if (Data.UNDO - Data.Instance.undo <= 0)
         {
-            StopCoroutine(TimeCoroutine);
+            GameStop(false);
             Data.Instance.score = 0;
             ProjectManagerScript.LevelReset(Data.Instance.level);
             ProjectManagerScript.MovePanel(Data.PANEL_RESULT, 1);

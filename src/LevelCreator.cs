@@ -387,7 +387,7 @@ public class LevelCreator : MonoBehaviour
 			else    // 失敗
 			{
 				// A failed layout is discarded whole and a new shuffle is tried; after 11 failures
-				// the loop gives up and the conversion below reads a cleared emptyList.
+				// it gives up and returns no level.
 				emptyList.Clear();
 
 				// リトライ回数加算
@@ -395,7 +395,7 @@ public class LevelCreator : MonoBehaviour
 				if (totalRetryCount > totalRetryCountMax)
 				{
 					Debug.Log("Error: 設定した[ PaiCount ]が多い");
-					break;
+					return levelDataString;
 				}
 			}
 		}
@@ -434,7 +434,7 @@ public class LevelCreator : MonoBehaviour
 						// type; e.g. 0816 2 130 becomes "08162130".
 						levelData += string.Format("{0:D2}{1:D2}{2}{3:D3}", x_bias + y, y_bias - x, i, masuCardTypes[i, x, y]);
 
-						if ((y == 0) && (maxZ < i))
+						if (maxZ < i)
 						{
 							maxZ = i;
 						}
@@ -448,7 +448,7 @@ public class LevelCreator : MonoBehaviour
 			}
 		}
 
-		// maxZ only counts tiles on the first diagonal entry, and is prefixed as a single digit.
+		// maxZ is the highest layer holding a tile, prefixed as a single digit.
 		levelData = maxZ.ToString() + levelData;
 
 		// _time is written as 3 digits, so values over 999 lengthen the header.

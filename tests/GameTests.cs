@@ -26,7 +26,7 @@ public class GameTests : Launch
         Assert.True(Player.Press(LevelButton(1)));
         Player.Wait(1);
         Assert.InRange(Tiles().Count, 1, 35);
-        Player.Wait(3);
+        Player.Wait(3.5f);
         var data = Project.GetLevelData(0);
         Assert.Equal(Enumerable.Range(0, 36).Select(i => data.Substring(9 + 8 * i, 3)).OrderBy(c => c),
             Tiles().Select(t => t.name.Substring(0, 2) + "0").OrderBy(c => c));
