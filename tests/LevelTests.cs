@@ -18,13 +18,13 @@ public class LevelTests : Launch
     public void P2_CreatorLogsTheNewLevelEncryptedWithHowOftenRandomPlayClearsIt()
     {
         var level = "";
-        var log = Output(() => level = Find("LevelCreator").GetComponent<LevelCreator>().CreateLevelData()).Split('\n');
+        var creator = Find("LevelCreator").GetComponent<LevelCreator>();
+        var log = Output(() => level = creator.CreateLevelData()).Split('\n');
         Assert.Matches("^180[0-4]([0-9]{8}){36}$", level);
         Assert.Equal(level, Project.Encryption(log[0].Trim(), true));
         Assert.Matches(@"^\[RESULT\]\[36\]\[X9\]\[Y9\]\[Z5\] \d+% ", log[1]);
 
         // The header's floor digit is the highest floor that a tile stands on.
-        var creator = Find("LevelCreator").GetComponent<LevelCreator>();
         for (var i = 0; i < 10; i++)
         {
             Output(() => level = creator.CreateLevelData());
