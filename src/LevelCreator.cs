@@ -6,10 +6,10 @@ public class LevelCreator : MonoBehaviour
 {
 	public GameObject ProjectManager;
 	public int _time;
-	public int _paiCount = 144;
-	public int _xPaiCount = 9;
-	public int _yPaiCount = 9;
-	public int _zPaiCount = 5;
+	public int _paiCount = Data.PAI_TOTAL;
+	public int _xPaiCount = Data.PAI_WIDTH;
+	public int _yPaiCount = Data.PAI_HEIGHT;
+	public int _zPaiCount = Data.PAI_FLOOR;
 	public bool _isRandom;
 	const int _pearCount = 36;
 	ProjectManager ProjectManagerScript;
@@ -32,21 +32,21 @@ public class LevelCreator : MonoBehaviour
 		var levelDataString = string.Empty;
 
 		// 限界チェック
-		if (_paiCount > 144)
+		if (_paiCount > Data.PAI_TOTAL)
 		{
-			_paiCount = 144;
+			_paiCount = Data.PAI_TOTAL;
 		}
-		if (_xPaiCount > 9)
+		if (_xPaiCount > Data.PAI_WIDTH)
 		{
-			_xPaiCount = 9;
+			_xPaiCount = Data.PAI_WIDTH;
 		}
-		if (_yPaiCount > 9)
+		if (_yPaiCount > Data.PAI_HEIGHT)
 		{
-			_yPaiCount = 9;
+			_yPaiCount = Data.PAI_HEIGHT;
 		}
-		if (_zPaiCount > 5)
+		if (_zPaiCount > Data.PAI_FLOOR)
 		{
-			_zPaiCount = 5;
+			_zPaiCount = Data.PAI_FLOOR;
 		}
 
 		bool isEven = false; // 偶数配置
@@ -66,21 +66,21 @@ public class LevelCreator : MonoBehaviour
 		int y_bias = 8 + (_yPaiCount - 1);
 
 		List<int> cardTypeList = new List<int>();
-		int[] cardTypeArray = { 100, 200, 300, 400, 500, 600 };
-		int[] cardTypeCountArray = { 9, 9, 9, 7, 1, 1 };
+		int[] cardTypeArray = { Data.PAI_MANZU, Data.PAI_SOUZU, Data.PAI_PINZU, Data.PAI_JIHAI, Data.PAI_KISETSU, Data.PAI_HANA };
+		int[] cardTypeCountArray = { Data.COUNT_MANZU, Data.COUNT_SOUZU, Data.COUNT_PINZU, Data.COUNT_JIHAI, 1, 1 };
 		// Rows 0-33 are numbered tiles repeated 4 times; rows 34-35 are the two 4-face groups
 		// whose faces differ but match each other by type/100.
-		int[,] cardTypeArray2 = new int[_pearCount, 4];  // 季節牌は4柄あるので、4要素の二次元配列に格納
+		int[,] cardTypeArray2 = new int[_pearCount, Data.PAI];  // 季節牌は4柄あるので、4要素の二次元配列に格納
 		int index = 0;
 
 		// 牌データを１種あたり4つずつ作る
 		for (int i = 0; i < cardTypeArray.Length; i++)
 		{
-			if (cardTypeArray[i] < 500)
+			if (cardTypeArray[i] < Data.PAI_KISETSU)
 			{
 				for (int j = 0; j < cardTypeCountArray[i]; j++)
 				{
-					for (int k = 0; k < 4; k++)
+					for (int k = 0; k < Data.PAI; k++)
 					{
 						cardTypeArray2[index, k] = cardTypeArray[i] + (j + 1) * 10;
 					}
@@ -113,7 +113,7 @@ public class LevelCreator : MonoBehaviour
 		//牌配置
 		for (int i = 0; i < rand.Length; i++)
 		{
-			for (int j = 0; j < 4; j++)
+			for (int j = 0; j < Data.PAI; j++)
 			{
 				cardTypeList.Add(cardTypeArray2[rand[i], j]);
 			}
@@ -570,7 +570,7 @@ public class LevelCreator : MonoBehaviour
 					int val = masuCardTypes[tmp_pos / x_interval, tmp_pos % x_interval / z_interval, tmp_pos % z_interval];
 					// Numbered tiles match by type/10, grouped faces (500, 600) by type/100, so
 					// differing faces in a group match.
-					int pattern = (val < 500) ? 10 : 100;
+					int pattern = (val < Data.PAI_KISETSU) ? 10 : 100;
 					int outKeyVal = val / pattern;
 					if (posListPair.ContainsKey(outKeyVal))
 					{
@@ -641,8 +641,8 @@ public class LevelCreator : MonoBehaviour
 
 						int tmp_another_pos = erase_aiList[k] - x_base;
 						int anotherNum = masuCardTypes[tmp_another_pos / x_interval, tmp_another_pos % x_interval / z_interval, tmp_another_pos % z_interval];
-						int pattern = (num < 500) ? 10 : 100;
-						int anotherPattern = (anotherNum < 500) ? 10 : 100;
+						int pattern = (num < Data.PAI_KISETSU) ? 10 : 100;
+						int anotherPattern = (anotherNum < Data.PAI_KISETSU) ? 10 : 100;
 
 						if ((num / pattern) == (anotherNum / anotherPattern))
 						{

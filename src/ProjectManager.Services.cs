@@ -15,11 +15,11 @@ public partial class ProjectManager : MonoBehaviour {
 	public int GetClearCount(int level){
 
 		var count = 0;
-		var top = level / 20 * 20;
+		var top = level / Data.VIEW * Data.VIEW;
 
-		for(var i = 0; i < 20; i++){
+		for(var i = 0; i < Data.VIEW; i++){
 			var no = top + i;
-			if(PlayerPrefs.GetInt("Aio2izl_" + no, 0) > 0){
+			if(PlayerPrefs.GetInt(Data.KEY_BESTSCORES + no, 0) > 0){
 				count++;
 			}
 		}
@@ -73,11 +73,11 @@ public partial class ProjectManager : MonoBehaviour {
 	/// </summary>
 	public void LevelReset(int level){
 
-		PlayerPrefs.SetString("AUBNzd1_" + level, string.Empty);
-		PlayerPrefs.SetInt("A980izl_" + level, 0);
-		PlayerPrefs.SetInt("AUKNz31_" + level, 0);
-		PlayerPrefs.SetInt("AjnMz34_" + level, 0);
-		PlayerPrefs.SetInt("AopLz39_" + level, 0);
+		PlayerPrefs.SetString(Data.KEY_HISTORIES + level, string.Empty);
+		PlayerPrefs.SetInt(Data.KEY_SCORES + level, 0);
+		PlayerPrefs.SetInt(Data.KEY_TIMES + level, 0);
+		PlayerPrefs.SetInt(Data.KEY_HINTS + level, 0);
+		PlayerPrefs.SetInt(Data.KEY_UNDOS + level, 0);
 		PlayerPrefs.Save();
 
 	}
@@ -88,17 +88,17 @@ public partial class ProjectManager : MonoBehaviour {
 	/// </summary>
 	public void LevelSave(int level, bool isBest = false, bool isSave = false){
 
-		PlayerPrefs.SetString("AUBNzd1_" + level, Data.Instance.history);
-		PlayerPrefs.SetInt("A980izl_" + level, Data.Instance.score);
-		PlayerPrefs.SetInt("AUKNz31_" + level, Data.Instance.time);
-		PlayerPrefs.SetInt("AjnMz34_" + level, Data.Instance.hint);
-		PlayerPrefs.SetInt("AopLz39_" + level, Data.Instance.undo);
+		PlayerPrefs.SetString(Data.KEY_HISTORIES + level, Data.Instance.history);
+		PlayerPrefs.SetInt(Data.KEY_SCORES + level, Data.Instance.score);
+		PlayerPrefs.SetInt(Data.KEY_TIMES + level, Data.Instance.time);
+		PlayerPrefs.SetInt(Data.KEY_HINTS + level, Data.Instance.hint);
+		PlayerPrefs.SetInt(Data.KEY_UNDOS + level, Data.Instance.undo);
 
 		if(isBest){
-			PlayerPrefs.SetInt("Aio2izl_" + level, Data.Instance.bestScore);
+			PlayerPrefs.SetInt(Data.KEY_BESTSCORES + level, Data.Instance.bestScore);
 		}
 
-		PlayerPrefs.SetInt("A81ZYUo", Data.Instance.lastLevel);
+		PlayerPrefs.SetInt(Data.KEY_LASTLEVEL, Data.Instance.lastLevel);
 
 		if(isSave){
 			PlayerPrefs.Save();
@@ -157,10 +157,10 @@ public partial class ProjectManager : MonoBehaviour {
 		var moveX = 70 * count;
 
 		switch(Data.Instance.panel){ //Preset
-		case 0: TitleManager.PreOpen(); break;
-		case 1: SelectManager.PreOpen(); break;
-		case 2: GameManager.PreOpen(); break;
-		case 3: ResultManager.PreOpen(); break;
+		case Data.PANEL_TITLE: TitleManager.PreOpen(); break;
+		case Data.PANEL_SELECT: SelectManager.PreOpen(); break;
+		case Data.PANEL_GAME: GameManager.PreOpen(); break;
+		case Data.PANEL_RESULT: ResultManager.PreOpen(); break;
 		}
 
 		if(delay > 0){
@@ -168,7 +168,7 @@ public partial class ProjectManager : MonoBehaviour {
 		}
 
 		for(var i = 0; i < count; i++){
-			var roop = (1400 / moveX);
+			var roop = (Data.PANEL_X / moveX);
 			for(var l = 0; l < roop; l++){
 				for(var j = 0; j < Panels.Length; j++){
 					var vec = Panels[j].transform.localPosition;
@@ -180,11 +180,11 @@ public partial class ProjectManager : MonoBehaviour {
 		}
 
 		switch(Data.Instance.panel){ //Post
-		case 0:
+		case Data.PANEL_TITLE:
 		// Panels 0 and 1 turn input back on here; panels 2 and 3 leave it to their own Open.
-		case 1: EventSystem.SetActive(true); Data.Instance.isBackKey = true; break;
-		case 2: GameManager.Open(); break;
-		case 3: ResultManager.Open(); break;
+		case Data.PANEL_SELECT: EventSystem.SetActive(true); Data.Instance.isBackKey = true; break;
+		case Data.PANEL_GAME: GameManager.Open(); break;
+		case Data.PANEL_RESULT: ResultManager.Open(); break;
 		}
 
 	}

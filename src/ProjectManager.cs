@@ -97,22 +97,22 @@ public partial class ProjectManager : MonoBehaviour
                     switch (Data.Instance.panel)
                     {
                         // 中央
-                        case 0:
+                        case Data.PANEL_TITLE:
                             Application.Quit();
                             break;
                         // 選択
-                        case 1:
-                            PlayeEffect(0);
-                            MovePanel(0, 0);
+                        case Data.PANEL_SELECT:
+                            PlayeEffect(Data.EFFECT_BUTTON);
+                            MovePanel(Data.PANEL_TITLE, 0);
                             break;
                         // ゲーム
-                        case 2:
+                        case Data.PANEL_GAME:
                             GameManager.OnClickPause();
                             break;
                         // リザルト
-                        case 3:
-                            PlayeEffect(0);
-                            MovePanel(1, 0);
+                        case Data.PANEL_RESULT:
+                            PlayeEffect(Data.EFFECT_BUTTON);
+                            MovePanel(Data.PANEL_SELECT, 0);
                             break;
                     }
                 }

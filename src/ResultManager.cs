@@ -139,9 +139,9 @@ public class ResultManager : MonoBehaviour {
 
 		// The last level of a page, such as 19 or 39, lets the player move on only once all 20
 		// levels on that page are cleared; the last level of all has no next one.
-		if(((Data.Instance.level + 1) % 20) == 0){
-			var top = (level / 20) * 20;
-			unlock = ProjectManagerScript.GetClearCount(top) >= 20 && level + 1 < Data.QUESTION;
+		if(((Data.Instance.level + 1) % Data.VIEW) == 0){
+			var top = (level / Data.VIEW) * Data.VIEW;
+			unlock = ProjectManagerScript.GetClearCount(top) >= Data.VIEW && level + 1 < Data.QUESTION;
 		}
 		ButtonNext_en.interactable = unlock;
 		ButtonNext_ja.interactable = unlock;
@@ -164,8 +164,8 @@ public class ResultManager : MonoBehaviour {
 	public void Open(){ //After Preset and MovePanel
 
 		var isComplete = true;
-		for(var i = 0; i < 100; i++){
-			if(PlayerPrefs.GetInt("Aio2izl_" + i, 0) == 0){
+		for(var i = 0; i < Data.QUESTION; i++){
+			if(PlayerPrefs.GetInt(Data.KEY_BESTSCORES + i, 0) == 0){
 				isComplete = false;
 				break;
 			}
@@ -173,7 +173,7 @@ public class ResultManager : MonoBehaviour {
 
 		// On the ending path, input is restored by CoroutineEnding and not here.
 		if(isComplete){
-			ProjectManagerScript.PlayeEffect(11);
+			ProjectManagerScript.PlayeEffect(Data.EFFECT_ENDING);
 			PanelEnding.SetActive(true);
 			var image = PanelEnding.GetComponent(typeof(Image)) as Image;
 			var imageColor = image.color;
@@ -186,7 +186,7 @@ public class ResultManager : MonoBehaviour {
 			ButtonClose.gameObject.SetActive(false);
 			StartCoroutine(CoroutineEnding());
 		}else{
-			var effect = isClear ? 10 : 9;
+			var effect = isClear ? Data.EFFECT_CLEARD : Data.EFFECT_FAILED;
 			ProjectManagerScript.PlayeEffect(effect);
 			if(isClear){
 				StartCoroutine(CoroutineScoreJump());
@@ -201,25 +201,25 @@ public class ResultManager : MonoBehaviour {
 	}
 
 	public void OnClickRestart(){
-		ProjectManagerScript.PlayeEffect(0);
-		ProjectManagerScript.MovePanel(2);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickNext(){
 		Data.Instance.level++;
-		ProjectManagerScript.PlayeEffect(0);
-		ProjectManagerScript.MovePanel(2);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickSelect(){
-		ProjectManagerScript.PlayeEffect(0);
-		ProjectManagerScript.MovePanel(1);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.MovePanel(Data.PANEL_SELECT);
 	}
 
 	public void OnClickApp(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		Application.OpenURL("market://details?id=com.example.tilepuzzle");
 	}
 	public void OnClickClose(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		PanelEnding.SetActive(false);
 	}
 

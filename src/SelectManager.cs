@@ -81,7 +81,7 @@ public class SelectManager : MonoBehaviour {
 		ButtonLast_ja.SetActive(!isEn);
 
 		// Opens on the page holding the last level played, e.g. level 45 opens page 2.
-		panel = PlayerPrefs.GetInt("A81ZYUo", 0) / 20;
+		panel = PlayerPrefs.GetInt(Data.KEY_LASTLEVEL, 0) / Data.VIEW;
 		UpdateButtonLevel();
 		UpdatePanel();
 		UpdateButtonLast();
@@ -95,7 +95,7 @@ public class SelectManager : MonoBehaviour {
 	private void UpdateButtonLevel(){
 		// The next page unlocks once the current page has all 20 levels cleared; the debug flag
 		// unlocks it regardless, up to page 4.
-		var unlock = (panel + 1 < PanelLevels.Length) && ProjectManagerScript.GetClearCount(panel * 20) >= 20;
+		var unlock = (panel + 1 < PanelLevels.Length) && ProjectManagerScript.GetClearCount(panel * Data.VIEW) >= Data.VIEW;
 		if((panel + 1 < 5) && Data.Instance.isDebug){
 			unlock = true;
 		}
@@ -109,7 +109,7 @@ public class SelectManager : MonoBehaviour {
 
 	private void UpdatePanel(){
 
-		var array = new int[20];
+		var array = new int[Data.VIEW];
 
 		for(var i = 0; i < PanelLevels.Length; i++){
 
@@ -121,10 +121,10 @@ public class SelectManager : MonoBehaviour {
 			foreach(Transform button in buttons){
 
 				var level = button.GetComponent<ButtonLevelAndReset>().level;
-				var score = PlayerPrefs.GetInt("Aio2izl_" + level, 0);
+				var score = PlayerPrefs.GetInt(Data.KEY_BESTSCORES + level, 0);
 				button.transform.Find("Score").GetComponent<Text>().text = (score > 0) ? String.Format("{0:#,0}", score) : "--";
 				button.transform.Find("Clear").gameObject.SetActive(score > 0);
-				var history = PlayerPrefs.GetString("AUBNzd1_" + level, string.Empty);
+				var history = PlayerPrefs.GetString(Data.KEY_HISTORIES + level, string.Empty);
 				button.transform.Find("Pause").gameObject.SetActive(history.Length > 0);
 
 				if(score > 0){
@@ -134,7 +134,7 @@ public class SelectManager : MonoBehaviour {
 				if(i == panel){
 					// Records paused-game length by slot, for the current page only, so the reset
 					// buttons follow that page.
-					array[level % 20] = history.Length;
+					array[level % Data.VIEW] = history.Length;
 				}
 
 			}
@@ -149,7 +149,7 @@ public class SelectManager : MonoBehaviour {
 			//Unlock
 
 			if(i == panel){
-				if(clearCount == 20){
+				if(clearCount == Data.VIEW){
 					TextUnlock.GetComponent<Text>().text = "COMPLETE!";
 					TextUnlock.color = new Color(0.074f, 0.678f, 0.403f);
 				}else{
@@ -177,9 +177,9 @@ public class SelectManager : MonoBehaviour {
 	private void UpdateButtonLast(){
 		var interactable = false;
 		// The default of -1 means no level has been played yet, so the button stays disabled.
-		var level = PlayerPrefs.GetInt("A81ZYUo", -1);
+		var level = PlayerPrefs.GetInt(Data.KEY_LASTLEVEL, -1);
 		if(level >= 0){
-			interactable = PlayerPrefs.GetString("AUBNzd1_" + level, string.Empty).Length > 0;
+			interactable = PlayerPrefs.GetString(Data.KEY_HISTORIES + level, string.Empty).Length > 0;
 		}
 		ButtonLast_en.GetComponent<Button>().interactable = interactable;
 		ButtonLast_ja.GetComponent<Button>().interactable = interactable;
@@ -239,14 +239,14 @@ public class SelectManager : MonoBehaviour {
 
 	public void PreOpen(){ //After Result or Title
 
-		panel = PlayerPrefs.GetInt("A81ZYUo", 0) / 20;
+		panel = PlayerPrefs.GetInt(Data.KEY_LASTLEVEL, 0) / Data.VIEW;
 		foreach(var canvasGroup in CanvasGroups){
 			canvasGroup.alpha = 1;
 		}
 
 		UpdateButtonLevel();
 
-		var assist = PlayerPrefs.GetInt("A3Zkdod", 0);
+		var assist = PlayerPrefs.GetInt(Data.KEY_COLOR, 0);
 		Data.Instance.assist = GetAssistColor(assist);
 		UpdateAssist();
 
@@ -257,58 +257,58 @@ public class SelectManager : MonoBehaviour {
 	}
 
 	public void OnClickLevelDown(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		panel--;
 		StartCoroutine(CoroutineMovePanels(1));
 	}
 	public void OnClickLevelUp(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		panel++;
 		StartCoroutine(CoroutineMovePanels(-1));
 	}
 
 	public void OnClickAssist(){
-		ProjectManagerScript.PlayeEffect(0);
-		var assist = PlayerPrefs.GetInt("A3Zkdod", 0);
-		assist = (assist + 1) % 5;
-		PlayerPrefs.SetInt("A3Zkdod", assist);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		var assist = PlayerPrefs.GetInt(Data.KEY_COLOR, 0);
+		assist = (assist + 1) % Data.ASSIST;
+		PlayerPrefs.SetInt(Data.KEY_COLOR, assist);
 		Data.Instance.assist = GetAssistColor(assist);
 		UpdateAssist();
 	}
 
 	public void OnClickEdit(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		PanelEdit.SetActive(true);
 	}
 	public void OnClickClose(){ //Edit
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		PanelEdit.SetActive(false);
 		UpdateButtonLast();
 	}
 
 	public void OnClickLevel(int level){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.StopMusic();
 		Data.Instance.level = level;
-		ProjectManagerScript.MovePanel(2);
+		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickReset(int reset){
-		ProjectManagerScript.PlayeEffect(1);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_RESET);
 		// reset is a slot from 0 to 19, mapped onto the page now shown.
-		ProjectManagerScript.LevelReset(panel * 20 + reset);
+		ProjectManagerScript.LevelReset(panel * Data.VIEW + reset);
 		UpdatePanel();
 	}
 
 	public void OnClickLast(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		// Reopens the last played level; the Last button is enabled only when that level has a
 		// paused game.
-		Data.Instance.level = PlayerPrefs.GetInt("A81ZYUo", 0);
-		ProjectManagerScript.MovePanel(2);
+		Data.Instance.level = PlayerPrefs.GetInt(Data.KEY_LASTLEVEL, 0);
+		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickBack(){
-		ProjectManagerScript.PlayeEffect(0);
-		ProjectManagerScript.MovePanel(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.MovePanel(Data.PANEL_TITLE);
 	}
 
 }

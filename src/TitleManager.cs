@@ -74,42 +74,42 @@ public class TitleManager : MonoBehaviour {
 	}
 
 	public void OnclickSound(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		var isSound = !Data.Instance.isSound;
 		Data.Instance.isSound = isSound;
 		// Only the preference is set here; nothing in this method writes it to disk.
-		PlayerPrefs.SetInt("Aiozls9", isSound ? 1 : 0);
+		PlayerPrefs.SetInt(Data.KEY_ISSOUND, isSound ? 1 : 0);
 		UpdateButtonSound();
 		ProjectManagerScript.MuteMusic();
 	}
 
 	public void OnClickPlay(){
-		ProjectManagerScript.PlayeEffect(0);
-		ProjectManagerScript.MovePanel(1);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.MovePanel(Data.PANEL_SELECT);
 		// Stops the title animation once play begins; PreOpen starts it again on return.
 		isAction = false;
 	}
 
 	public void OnClickHowto(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		PanelHowto.SetActive(true);
 	}
 	public void OnClickLicense(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		PanelLicense.SetActive(true);
 	}
 	public void OnClickClose(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		PanelHowto.SetActive(false);
 		PanelLicense.SetActive(false);
 	}
 
 	public void OnClickCompany(){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		Application.OpenURL("market://search?q=pub:Example%20Studio");
 	}
 	public void OnClickApp(int no = 0){
-		ProjectManagerScript.PlayeEffect(0);
+		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
 		if(no == 1){
 			Application.OpenURL("market://details?id=com.example.colorpuzzle");
 		}else{
