@@ -23,16 +23,12 @@ public class ButtonLevelAndReset : MonoBehaviour
 
     public void OnClickLevel()
     {
-        GameObject game_object = GameObject.FindGameObjectWithTag("SelectManager");
-        SelectManager select_manager = game_object.GetComponent<SelectManager>();
-        select_manager.OnClickLevel(level);
+        GameObject.FindGameObjectWithTag("SelectManager").GetComponent<SelectManager>().OnClickLevel(level);
     }
 
     public void OnClickReset()
     {
-        GameObject game_object = GameObject.FindGameObjectWithTag("SelectManager");
-        SelectManager select_manager = game_object.GetComponent<SelectManager>();
-        select_manager.OnClickReset(reset);
+        GameObject.FindGameObjectWithTag("SelectManager").GetComponent<SelectManager>().OnClickReset(reset);
         // The reset button hides itself after firing, so each reset can be triggered only once
         // until something reactivates it.
         this.gameObject.SetActive(false);

@@ -109,8 +109,8 @@ public class Data
     /// <summary>
     /// Evaluated once when Instance is created; a language change at runtime is not picked up.
     /// </summary>
-    public bool isEn = Application.systemLanguage != SystemLanguage.Japanese ? true : false;
-    public bool isSound = PlayerPrefs.GetInt(Data.KEY_ISSOUND, 1) == 1 ? true : false;
+    public bool isEn = Application.systemLanguage != SystemLanguage.Japanese;
+    public bool isSound = PlayerPrefs.GetInt(Data.KEY_ISSOUND, 1) == 1;
     /// <summary>
     /// Set after each successful match; -1 means no level has been played yet in this session.
     /// </summary>

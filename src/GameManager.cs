@@ -378,10 +378,10 @@ public class GameManager : MonoBehaviour
             hint = 0;
         }
 
-        TextHint.GetComponent<Text>().text = hint.ToString();
+        TextHint.text = hint.ToString();
         // Disabled when no hints remain or no free pair exists, which also keeps OnClickHint from
         // indexing an empty HintKeys.
-        ButtonHint.enabled = hint > 0 && HintKeys.Count > 0 ? true : false;
+        ButtonHint.enabled = hint > 0 && HintKeys.Count > 0;
     }
 
     //Undoボタン
@@ -394,15 +394,14 @@ public class GameManager : MonoBehaviour
             undo = 0;
         }
 
-        TextUndo.GetComponent<Text>().text = undo.ToString();
+        TextUndo.text = undo.ToString();
         // Undo needs both remaining uses and at least one removed pair in history.
-        ButtonUndo.enabled = undo > 0 && Data.Instance.history.Length > 0 ? true : false;
+        ButtonUndo.enabled = undo > 0 && Data.Instance.history.Length > 0;
     }
 
     //行き詰まり
     private void UpdateImpasse()
     {
-        int i = HintKeys.Count;
         bool isImpasse = HintKeys.Count == 0;
         
         //行き詰まり
@@ -413,18 +412,18 @@ public class GameManager : MonoBehaviour
         }
 
         // Giving up is only offered while no pair can be made.
-        ButtonGiveup.GetComponent<Button>().interactable = isImpasse;
+        ButtonGiveup.interactable = isImpasse;
     }
 
     private void UpdateTime()
     {
-        int time = (int)(this.time - Data.Instance.time);
-        TextTime.GetComponent<Text>().text = time.ToString();
+        int time = this.time - Data.Instance.time;
+        TextTime.text = time.ToString();
     }
 
     private void UpdateScore()
     {
-        TextScore.GetComponent<Text>().text = string.Format("{0:#,0}", score);
+        TextScore.text = string.Format("{0:#,0}", score);
     }
 
     //ゲーム履歴更新
@@ -497,7 +496,7 @@ public class GameManager : MonoBehaviour
             UpdateTime();
             // Data.Instance.time counts elapsed seconds up towards the level limit; the loop ends
             // once nothing remains.
-            int time = (int)this.time - Data.Instance.time;
+            int time = this.time - Data.Instance.time;
 
             if (time <= 0)
             {
@@ -745,7 +744,7 @@ public class GameManager : MonoBehaviour
         Data.Instance.undo = PlayerPrefs.GetInt(Data.KEY_UNDOS + level, 0);
         Data.Instance.time = PlayerPrefs.GetInt(Data.KEY_TIMES + level, 0);
         score = Data.Instance.score;
-        isNew = Data.Instance.history.Length == 0 ? true : false;
+        isNew = Data.Instance.history.Length == 0;
         string data = ProjectManagerScript.GetLevelData(level);
         // Level data: 3 digits time limit, 1 digit floor count, then 8 characters per tile group.
         string dataTime = data.Substring(0, 3);
@@ -806,18 +805,18 @@ public class GameManager : MonoBehaviour
                     PaiKeys[floor, (Data.PAI_HEIGHT - 1 + (int)(pX * 2)), (Data.PAI_WIDTH - 1 + (int)(pY * 2))] = key;
 
                     // New games start hidden so CoroutineStart can drop each tile in.
-                    pai.SetActive(isNew ? false : true);
+                    pai.SetActive(!isNew);
                     break;
                 }
             }
         }
 
-        TextLevel.GetComponent<Text>().text = (level + 1).ToString();
+        TextLevel.text = (level + 1).ToString();
 
         //クリアマーク
-        ImageClear.SetActive(Data.Instance.bestScore > 0 ? true : false);
+        ImageClear.SetActive(Data.Instance.bestScore > 0);
 
-        TextScore.GetComponent<Text>().text = string.Format("{0:#,0}", Data.Instance.score);
+        TextScore.text = string.Format("{0:#,0}", Data.Instance.score);
 
         if (!isNew)
         {
@@ -995,7 +994,7 @@ public class GameManager : MonoBehaviour
                 int remove = Data.Instance.history.Length / Data.PAI_DIGIT;
                 // Each pair scores the remaining seconds times the number of tiles removed so far,
                 // at least 1 per tile; e.g. 80 seconds left at the third pair gives 80 x 6.
-                int val = time - (int)Data.Instance.time;
+                int val = time - Data.Instance.time;
 
                 if (val <= 0)
                 {

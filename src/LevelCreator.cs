@@ -684,7 +684,7 @@ public class LevelCreator : MonoBehaviour
 			}
 		}
 		// Example: 37 cleared runs of 100 gives 37.
-		int solvingprob = (int)((float)solvingCount / (float)solvingCountMax * 100);
+		int solvingprob = (int)((float)solvingCount / solvingCountMax * 100);
 		Debug.Log("[RESULT][" + _paiCount + "][X" + _xPaiCount + "][Y" + _yPaiCount + "][Z" + _zPaiCount + "] " + solvingprob + "% (Rest " + (Result.Count > 0 ? Result.Average() : 0) + ")");
 
 		return levelDataString;

@@ -222,7 +222,7 @@ public class PaiController : MonoBehaviour
 		Button.enabled = isTap;
 
 		// A disabled tile is tinted with the shared assist colour; enabling restores plain white.
-		Color assist = (isTap == true) ? new Color(1f, 1f, 1f) : Data.Instance.assist;
+		Color assist = isTap ? new Color(1f, 1f, 1f) : Data.Instance.assist;
 		Image.color = assist;
 	}
 

@@ -40,7 +40,7 @@ public partial class ProjectManager : MonoBehaviour
     {
         // 0 matches the canvas to width and 1 to height, following the check made before scene
         // load.
-        var value = isSafeArea == true ? 0 : 1;
+        var value = isSafeArea ? 0 : 1;
         Canvas.GetComponent<CanvasScaler>().matchWidthOrHeight = value;
 
         // 同時再生の上限数分AudioSourceを追加してリストに格納する

@@ -41,7 +41,7 @@ public class ResultManager : MonoBehaviour {
 
 	private void Awake(){
 
-		ProjectManagerScript = this.ProjectManager.GetComponent(typeof(ProjectManager)) as ProjectManager;
+		ProjectManagerScript = this.ProjectManager.GetComponent<ProjectManager>();
 
 	}
 
@@ -69,13 +69,13 @@ public class ResultManager : MonoBehaviour {
 	/// started.
 	/// </summary>
 	private IEnumerator CoroutineScoreJump(){
-		for(var i = 0; i < 3 * 2; i++){
+		for(var i = 0; i < 6; i++){
 			var vec = TextScore.transform.localPosition;
 			vec.y += 2;
 			TextScore.transform.localPosition = vec;
 			yield return 0;
 		}
-		for(var i = 0; i < 2 + 2; i++){
+		for(var i = 0; i < 4; i++){
 			var vec = TextScore.transform.localPosition;
 			vec.y -= 3;
 			TextScore.transform.localPosition = vec;
@@ -89,11 +89,11 @@ public class ResultManager : MonoBehaviour {
 	/// </summary>
 	private IEnumerator CoroutineEnding(){
 
-		var image = PanelEnding.GetComponent(typeof(Image)) as Image;
+		var image = PanelEnding.GetComponent<Image>();
 		var imageColor = image.color;
 		var logoColor = ImageLogo.color;
 
-		for(var i = 0; i < 200 * 2; i++){
+		for(var i = 0; i < 400; i++){
 			imageColor.a += 0.0022f;
 			logoColor.a += 0.0025f;
 			image.color = imageColor;
@@ -122,13 +122,13 @@ public class ResultManager : MonoBehaviour {
 		// A score of zero marks a failed level.
 		isClear = Data.Instance.score > 0;
 
-		TextLevel.GetComponent<Text>().text = (level + 1).ToString();
+		TextLevel.text = (level + 1).ToString();
 		ImageCleared.SetActive(isClear);
 		ImageFailed.SetActive(!isClear);
 		ButtonRestart.gameObject.SetActive(!isClear);
 
 		TextScore.gameObject.SetActive(isClear);
-		TextScore.GetComponent<Text>().text = string.Format("{0:#,0}", Data.Instance.score);
+		TextScore.text = string.Format("{0:#,0}", Data.Instance.score);
 		// The best badge shows when this score equals the stored best, so tying an earlier best
 		// also shows it.
 		ImageBest.SetActive(isClear && (Data.Instance.score == Data.Instance.bestScore));
@@ -175,7 +175,7 @@ public class ResultManager : MonoBehaviour {
 		if(isComplete){
 			ProjectManagerScript.PlayeEffect(Data.EFFECT_ENDING);
 			PanelEnding.SetActive(true);
-			var image = PanelEnding.GetComponent(typeof(Image)) as Image;
+			var image = PanelEnding.GetComponent<Image>();
 			var imageColor = image.color;
 			imageColor.a = 0.1f;
 			image.color = imageColor;

@@ -66,7 +66,7 @@ public class SelectManager : MonoBehaviour {
 			}
 		}
 
-		ProjectManagerScript = this.ProjectManager.GetComponent(typeof(ProjectManager)) as ProjectManager;
+		ProjectManagerScript = this.ProjectManager.GetComponent<ProjectManager>();
 
 	}
 
@@ -150,10 +150,10 @@ public class SelectManager : MonoBehaviour {
 
 			if(i == panel){
 				if(clearCount == Data.VIEW){
-					TextUnlock.GetComponent<Text>().text = "COMPLETE!";
+					TextUnlock.text = "COMPLETE!";
 					TextUnlock.color = new Color(0.074f, 0.678f, 0.403f);
 				}else{
-					TextUnlock.GetComponent<Text>().text = "UNLOCK [" + clearCount + " / 20]";
+					TextUnlock.text = "UNLOCK [" + clearCount + " / 20]";
 					TextUnlock.color = new Color(0.196f, 0.196f, 0.196f);
 				}
 			}

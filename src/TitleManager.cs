@@ -22,7 +22,7 @@ public class TitleManager : MonoBehaviour {
 	private bool isAction = true;
 
 	private void Awake(){
-		ProjectManagerScript = this.ProjectManager.GetComponent(typeof(ProjectManager)) as ProjectManager;
+		ProjectManagerScript = this.ProjectManager.GetComponent<ProjectManager>();
 	}
 
 	private void Start(){
