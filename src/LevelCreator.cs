@@ -11,7 +11,7 @@ public class LevelCreator : MonoBehaviour
 	public int _yPaiCount = Data.PAI_HEIGHT;
 	public int _zPaiCount = Data.PAI_FLOOR;
 	public bool _isRandom;
-	const int _pearCount = 36;
+	const int _kindCount = 36;
 	ProjectManager ProjectManagerScript;
 
 	void Awake()
@@ -50,8 +50,8 @@ public class LevelCreator : MonoBehaviour
 		}
 
 		bool isEven = false; // 偶数配置
-		// Positions pack into one int as x_base + z*1000 + row*10 + col; e.g. z=2,row=3,col=4
-		// gives 102034. Decoding is only unique while x_count and y_count stay under 10, which the
+		// Positions pack into one int as x_base + z*10000 + row*100 + col; e.g. z=2,row=3,col=4
+		// gives 120304. Decoding is only unique while x_count and y_count stay under 100, which the
 		// 9 limit keeps (max 17 each).
 		int x_base = 100000;
 		int x_interval = x_base / 10;
@@ -70,7 +70,7 @@ public class LevelCreator : MonoBehaviour
 		int[] cardTypeCountArray = { Data.COUNT_MANZU, Data.COUNT_SOUZU, Data.COUNT_PINZU, Data.COUNT_JIHAI, 1, 1 };
 		// Rows 0-33 are numbered tiles repeated 4 times; rows 34-35 are the two 4-face groups
 		// whose faces differ but match each other by type/100.
-		int[,] cardTypeArray2 = new int[_pearCount, Data.PAI];  // 季節牌は4柄あるので、4要素の二次元配列に格納
+		int[,] cardTypeArray2 = new int[_kindCount, Data.PAI];  // 季節牌は4柄あるので、4要素の二次元配列に格納
 		int index = 0;
 
 		// 牌データを１種あたり4つずつ作る
@@ -101,13 +101,13 @@ public class LevelCreator : MonoBehaviour
 			}
 		}
 		// 配置候補番号決め
-		var rand = new int[_pearCount];
+		var rand = new int[_kindCount];
 		for (int i = 0; i < rand.Length; i++)
 		{
 			rand[i] = i;
 		}
 		// Rows are shuffled as whole groups of 4, so cardTypeList keeps each set of four matchable
-		// tiles together before emptyList is shuffled.
+		// tiles together before placedList is shuffled.
 		rand = rand.OrderBy(i => System.Guid.NewGuid()).ToArray();
 
 		//牌配置
@@ -119,10 +119,10 @@ public class LevelCreator : MonoBehaviour
 			}
 		}
 
-		List<int> emptyList = new List<int>();
+		List<int> placedList = new List<int>();
 		int totalRetryCount = 0;
 		int totalRetryCountMax = 10;
-		int[] emptyCount;
+		int[] placedCount;
 		while (true)
 		{
 			bool retry = false;  // 配置繰り返しフラグ
@@ -179,7 +179,7 @@ public class LevelCreator : MonoBehaviour
 			int retryCount = 0;
 			int retryCountMax = 5;
 
-			emptyCount = new int[_zPaiCount];
+			placedCount = new int[_zPaiCount];
 
 			while (true)
 			{
@@ -202,7 +202,7 @@ public class LevelCreator : MonoBehaviour
 					positions.Add(position + 1 + z_interval);
 					foreach (int tmpNum in positions)
 					{
-						foreach (int num in emptyList)
+						foreach (int num in placedList)
 						{
 							if (tmpNum == num)
 							{
@@ -245,7 +245,7 @@ public class LevelCreator : MonoBehaviour
 							int correctNum = 0;
 							foreach (int tmpNum in pattern)
 							{
-								foreach (int num in emptyList)
+								foreach (int num in placedList)
 								{
 									if (tmpNum == num)
 									{
@@ -266,17 +266,17 @@ public class LevelCreator : MonoBehaviour
 					}
 
 					// 同じ位置が使われていない
-					bool isPositionAlreadyUsed = true;
-					foreach (int num in emptyList)
+					bool isPositionUnused = true;
+					foreach (int num in placedList)
 					{
 						if (position == num)
 						{
-							isPositionAlreadyUsed = false;
+							isPositionUnused = false;
 							break;
 						}
 					}
 
-					if ((isAround) && (isDown) && (isPositionAlreadyUsed))
+					if ((isAround) && (isDown) && (isPositionUnused))
 					{
 						List<int> masuList = new List<int>();
 						masuList.Add(position);
@@ -327,7 +327,7 @@ public class LevelCreator : MonoBehaviour
 								{
 									// Four tiles are placed at once here; skip when that would
 									// overshoot _paiCount.
-									if (_paiCount < (emptyList.Count + 4))
+									if (_paiCount < (placedList.Count + 4))
 									{
 										// 変なマスを選んでしまった場合
 										masuList.Clear();
@@ -347,13 +347,13 @@ public class LevelCreator : MonoBehaviour
 						{
 							// Mirrored slots share z, so counting every added slot under the
 							// source z is correct.
-							emptyCount[z]++;
-							emptyList.Add(pos);
+							placedCount[z]++;
+							placedList.Add(pos);
 						}
 
 						// Reaching _paiCount ends placement; "retry" here means success, not
 						// another attempt.
-						if (_paiCount <= emptyList.Count)
+						if (_paiCount <= placedList.Count)
 						{
 							retry = true;
 							break;
@@ -381,14 +381,14 @@ public class LevelCreator : MonoBehaviour
 			{
 				// Shuffling slot order pairs each slot with a random tile from cardTypeList, whose
 				// groups of four stay contiguous.
-				emptyList = emptyList.OrderBy(i => System.Guid.NewGuid()).ToList();
+				placedList = placedList.OrderBy(i => System.Guid.NewGuid()).ToList();
 				break;
 			}
 			else    // 失敗
 			{
 				// A failed layout is discarded whole and a new shuffle is tried; after 11 failures
 				// it gives up and returns no level.
-				emptyList.Clear();
+				placedList.Clear();
 
 				// リトライ回数加算
 				totalRetryCount++;
@@ -405,9 +405,9 @@ public class LevelCreator : MonoBehaviour
 		for (int i = 0; i < _paiCount; i++)
 		{
 			// 牌のx,y,z軸の配列に当てはめる
-			int z = (emptyList[i] - x_base) / x_interval;
-			int x = (emptyList[i] - x_base) % x_interval / z_interval;
-			int y = (emptyList[i] - x_base) % z_interval;
+			int z = (placedList[i] - x_base) / x_interval;
+			int x = (placedList[i] - x_base) % x_interval / z_interval;
+			int y = (placedList[i] - x_base) % z_interval;
 
 			// Indexed [z,row,col]; the solver below reuses this layout under the names [z,y,x].
 			masuCardTypes[z, x, y] = cardTypeList[i];
