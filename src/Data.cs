@@ -93,7 +93,7 @@ public class Data
     public const int EFFECT_IMPASSE = 7;//行き詰まり
     public const int EFFECT_HELP = 8;
     public const int EFFECT_FAILED = 9;
-    public const int EFFECT_CLEARD = 10;
+    public const int EFFECT_CLEARED = 10;
     public const int EFFECT_ENDING = 11;
 
     public const int ASSIST = 5;//補助色

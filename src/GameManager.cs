@@ -15,7 +15,7 @@ public class GameManager : MonoBehaviour
     /// Hidden resting height of the impasse banner; the rise coroutine only animates when the
     /// banner sits exactly here.
     /// </summary>
-    public const int PanelImppasseY = -35;
+    public const int PanelImpasseY = -35;
     public GameObject ProjectManager = null;
     public GameObject LevelCreator;
     public GameObject EventSystem = null;
@@ -318,23 +318,23 @@ public class GameManager : MonoBehaviour
         }
 
         // Shuffled so repeated hints can point at different pairs when several exist.
-        int[] gets = codes.OrderBy(i => Guid.NewGuid()).ToArray();
+        int[] shuffled = codes.OrderBy(i => Guid.NewGuid()).ToArray();
 
         for (int i = 0; i < length; i++)
         {
             bool isHint = false;
-            int code = gets[i];
+            int code = shuffled[i];
 
             for (int j = 0; j < length; j++)
             {
-                int next = gets[j];
+                int next = shuffled[j];
                 
                 if (code != next)
                 {
                     //牌番号基準値
-                    int pie = code >= Data.PAI_KISETSU ? 100 : 10;
+                    int pattern = code >= Data.PAI_KISETSU ? 100 : 10;
 
-                    if (code / pie == next / pie)
+                    if (code / pattern == next / pattern)
                     {
                         isHint = true;
                         HintKeys.Add(code.ToString());
@@ -407,8 +407,8 @@ public class GameManager : MonoBehaviour
         //行き詰まり
         if (isImpasse)
         {
-            ProjectManagerScript.PlayeEffect(Data.EFFECT_IMPASSE);
-            StartCoroutine(CoroutinImpasse());
+            ProjectManagerScript.PlayEffect(Data.EFFECT_IMPASSE);
+            StartCoroutine(CoroutineImpasse());
         }
 
         // Giving up is only offered while no pair can be made.
@@ -504,7 +504,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_TIME);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_TIME);
 
         GameStop();
         ProjectManagerScript.MovePanel(Data.PANEL_RESULT, 1);
@@ -582,7 +582,7 @@ public class GameManager : MonoBehaviour
 
         foreach (PaiController controller in PaiControllers.Values)
         {
-            ProjectManagerScript.PlayeEffect(Data.EFFECT_PUT);
+            ProjectManagerScript.PlayEffect(Data.EFFECT_PUT);
             controller.Put();
             yield return new WaitForSeconds(0.06f);
         }
@@ -592,10 +592,10 @@ public class GameManager : MonoBehaviour
     }
 
     //行き詰まりコルーチン
-    IEnumerator CoroutinImpasse()
+    IEnumerator CoroutineImpasse()
     {
         // Only rises from the rest height, so repeated impasses do not push the banner further up.
-        if (ImageImpasse.transform.localPosition.y == PanelImppasseY)
+        if (ImageImpasse.transform.localPosition.y == PanelImpasseY)
         {
             for (int i = 0; i < 36; i++)
             {
@@ -618,7 +618,7 @@ public class GameManager : MonoBehaviour
     }
 
     //クリアコルーチン
-    IEnumerator CoroutinClear()
+    IEnumerator CoroutineClear()
     {
         yield return new WaitForSeconds(0.2f);
         
@@ -828,7 +828,7 @@ public class GameManager : MonoBehaviour
         UpdateTime();
 
         Vector3 vecImpasse = ImageImpasse.transform.localPosition;
-        vecImpasse.y = PanelImppasseY;
+        vecImpasse.y = PanelImpasseY;
         ImageImpasse.transform.localPosition = vecImpasse;
         
         PanelPause.SetActive(false);
@@ -850,7 +850,7 @@ public class GameManager : MonoBehaviour
     //一時停止ボタン
     public void OnClickPause()
     {
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 
         PanelPause.SetActive(!PanelPause.activeSelf);
 
@@ -866,7 +866,7 @@ public class GameManager : MonoBehaviour
     //リトライボタン
     public void OnClickRetry()
     {
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
         GameStop();
         PreOpen();
         Open();
@@ -875,7 +875,7 @@ public class GameManager : MonoBehaviour
     //レベルにもどるボタン
     public void OnClickBack()
     {
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
         GameStop(false);
         ProjectManagerScript.MovePanel(Data.PANEL_SELECT, 0);
     }
@@ -883,7 +883,7 @@ public class GameManager : MonoBehaviour
     //ヒントボタン
     public void OnClickHint()
     {
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_HELP);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_HELP);
 
         if (selectPai.Length > 0)
         {
@@ -908,7 +908,7 @@ public class GameManager : MonoBehaviour
     //Undoボタン
     public void OnClickUndo()
     {
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_UNDO);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_UNDO);
 
         if (selectPai.Length > 0)
         {
@@ -934,7 +934,7 @@ public class GameManager : MonoBehaviour
     //あきらめるボタン
     public void OnClickGiveup()
     {
-        ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+        ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
         GameStop();
         ProjectManagerScript.MovePanel(Data.PANEL_RESULT, 0);
     }
@@ -951,7 +951,7 @@ public class GameManager : MonoBehaviour
         //牌重複
         if (selectPai == name)
         {
-            ProjectManagerScript.PlayeEffect(Data.EFFECT_SELECT);
+            ProjectManagerScript.PlayEffect(Data.EFFECT_SELECT);
             selectPai = string.Empty;
             PaiControllers[name].Select(false);
         }
@@ -964,14 +964,14 @@ public class GameManager : MonoBehaviour
             if (selectPai.Length > 0 && selectPai != name)
             {
                 //牌番号基準値
-                int pie = int.Parse(name) >= Data.PAI_KISETSU ? 100 : 10;
-                isMatch = int.Parse(selectPai) / pie == int.Parse(name) / pie;
+                int pattern = int.Parse(name) >= Data.PAI_KISETSU ? 100 : 10;
+                isMatch = int.Parse(selectPai) / pattern == int.Parse(name) / pattern;
             }
 
             //選択牌一致
             if (isMatch)
             {
-                ProjectManagerScript.PlayeEffect(Data.EFFECT_MATCH);
+                ProjectManagerScript.PlayEffect(Data.EFFECT_MATCH);
                 PaiControllers[name].Select(true);
 
                 //ランダム展開選択
@@ -1026,7 +1026,7 @@ public class GameManager : MonoBehaviour
                     EventSystem.SetActive(false);
                     Data.Instance.isBackKey = false;
                     StopCoroutine(TimeCoroutine);
-                    StartCoroutine(CoroutinClear());
+                    StartCoroutine(CoroutineClear());
                 }
                 else
                 {
@@ -1036,7 +1036,7 @@ public class GameManager : MonoBehaviour
             //選択牌違う
             else
             {
-                ProjectManagerScript.PlayeEffect(Data.EFFECT_SELECT);
+                ProjectManagerScript.PlayEffect(Data.EFFECT_SELECT);
 
                 //前回の選択牌キャンセル
                 if (selectPai.Length > 0)

@@ -15,8 +15,8 @@ public class PaiController : MonoBehaviour
 	Image ImageSelect;
 	Color ImageMarkColor;
 	Color ImageSelectColor;
-	int r;
-	float s;
+	int feverRotation;
+	float feverScale;
 
 	void Awake()
 	{
@@ -97,7 +97,6 @@ public class PaiController : MonoBehaviour
 		{
 			float a = -0.1f;
 			float b = -0.1f;
-			// Shadows the field r; these per-call values do not affect CoroutineFever.
 			float r = 0f;
 
 			switch (match)
@@ -148,14 +147,14 @@ public class PaiController : MonoBehaviour
 		int roop = 40;
 		for (int i = 0; i < roop; i++)
 		{
-			// Spread over 40 frames, so the total change equals s in scale, r degrees in rotation
-			// and full alpha.
+			// Spread over 40 frames, so the total change equals feverScale in scale, feverRotation
+			// degrees in rotation and full alpha.
 			color.a -= 1f / roop;
 			ImageMark.color = color;
-			scale.x += s / roop;
-			scale.y += s / roop;
+			scale.x += feverScale / roop;
+			scale.y += feverScale / roop;
 			ImageMarkObject.transform.localScale = scale;
-			rotation.z += (float)r / roop;
+			rotation.z += (float)feverRotation / roop;
 			ImageMarkObject.transform.localRotation = Quaternion.Euler(rotation);
 
 			yield return 0;
@@ -233,9 +232,10 @@ public class PaiController : MonoBehaviour
 		ImageMarkObject.transform.localRotation = new Quaternion (0f, 0f, 0f, 0f);
 		ImageMark.color = ImageMarkColor;
 
-		r = Random.Range (-200, 200);
-		// The int overload of Random.Range excludes the max, so s is 1 to 9 and r is -200 to 199.
-		s = Random.Range (1, 10);
+		feverRotation = Random.Range (-200, 200);
+		// The int overload of Random.Range excludes the max, so feverScale is 1 to 9 and
+		// feverRotation is -200 to 199.
+		feverScale = Random.Range (1, 10);
 		StartCoroutine (CoroutineFever ());
 	}
 }

@@ -106,7 +106,7 @@ public partial class ProjectManager : MonoBehaviour {
 
 	}
 
-	public void PlayeEffect(int effect){ //SE
+	public void PlayEffect(int effect){ //SE
 
 		if(Data.Instance.isSound){
 			var index = 0;

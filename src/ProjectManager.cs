@@ -102,7 +102,7 @@ public partial class ProjectManager : MonoBehaviour
                             break;
                         // 選択
                         case Data.PANEL_SELECT:
-                            PlayeEffect(Data.EFFECT_BUTTON);
+                            PlayEffect(Data.EFFECT_BUTTON);
                             MovePanel(Data.PANEL_TITLE, 0);
                             break;
                         // ゲーム
@@ -111,7 +111,7 @@ public partial class ProjectManager : MonoBehaviour
                             break;
                         // リザルト
                         case Data.PANEL_RESULT:
-                            PlayeEffect(Data.EFFECT_BUTTON);
+                            PlayEffect(Data.EFFECT_BUTTON);
                             MovePanel(Data.PANEL_SELECT, 0);
                             break;
                     }

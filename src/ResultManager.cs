@@ -173,7 +173,7 @@ public class ResultManager : MonoBehaviour {
 
 		// On the ending path, input is restored by CoroutineEnding and not here.
 		if(isComplete){
-			ProjectManagerScript.PlayeEffect(Data.EFFECT_ENDING);
+			ProjectManagerScript.PlayEffect(Data.EFFECT_ENDING);
 			PanelEnding.SetActive(true);
 			var image = PanelEnding.GetComponent<Image>();
 			var imageColor = image.color;
@@ -186,8 +186,8 @@ public class ResultManager : MonoBehaviour {
 			ButtonClose.gameObject.SetActive(false);
 			StartCoroutine(CoroutineEnding());
 		}else{
-			var effect = isClear ? Data.EFFECT_CLEARD : Data.EFFECT_FAILED;
-			ProjectManagerScript.PlayeEffect(effect);
+			var effect = isClear ? Data.EFFECT_CLEARED : Data.EFFECT_FAILED;
+			ProjectManagerScript.PlayEffect(effect);
 			if(isClear){
 				StartCoroutine(CoroutineScoreJump());
 			}
@@ -201,25 +201,25 @@ public class ResultManager : MonoBehaviour {
 	}
 
 	public void OnClickRestart(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickNext(){
 		Data.Instance.level++;
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickSelect(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.MovePanel(Data.PANEL_SELECT);
 	}
 
 	public void OnClickApp(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		Application.OpenURL("market://details?id=com.example.tilepuzzle");
 	}
 	public void OnClickClose(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		PanelEnding.SetActive(false);
 	}
 

@@ -257,18 +257,18 @@ public class SelectManager : MonoBehaviour {
 	}
 
 	public void OnClickLevelDown(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		panel--;
 		StartCoroutine(CoroutineMovePanels(1));
 	}
 	public void OnClickLevelUp(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		panel++;
 		StartCoroutine(CoroutineMovePanels(-1));
 	}
 
 	public void OnClickAssist(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		var assist = PlayerPrefs.GetInt(Data.KEY_COLOR, 0);
 		assist = (assist + 1) % Data.ASSIST;
 		PlayerPrefs.SetInt(Data.KEY_COLOR, assist);
@@ -277,37 +277,37 @@ public class SelectManager : MonoBehaviour {
 	}
 
 	public void OnClickEdit(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		PanelEdit.SetActive(true);
 	}
 	public void OnClickClose(){ //Edit
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		PanelEdit.SetActive(false);
 		UpdateButtonLast();
 	}
 
 	public void OnClickLevel(int level){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.StopMusic();
 		Data.Instance.level = level;
 		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickReset(int reset){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_RESET);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_RESET);
 		// reset is a slot from 0 to 19, mapped onto the page now shown.
 		ProjectManagerScript.LevelReset(panel * Data.VIEW + reset);
 		UpdatePanel();
 	}
 
 	public void OnClickLast(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		// Reopens the last played level; the Last button is enabled only when that level has a
 		// paused game.
 		Data.Instance.level = PlayerPrefs.GetInt(Data.KEY_LASTLEVEL, 0);
 		ProjectManagerScript.MovePanel(Data.PANEL_GAME);
 	}
 	public void OnClickBack(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.MovePanel(Data.PANEL_TITLE);
 	}
 

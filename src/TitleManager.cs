@@ -74,7 +74,7 @@ public class TitleManager : MonoBehaviour {
 	}
 
 	public void OnclickSound(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		var isSound = !Data.Instance.isSound;
 		Data.Instance.isSound = isSound;
 		// Only the preference is set here; nothing in this method writes it to disk.
@@ -84,32 +84,32 @@ public class TitleManager : MonoBehaviour {
 	}
 
 	public void OnClickPlay(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		ProjectManagerScript.MovePanel(Data.PANEL_SELECT);
 		// Stops the title animation once play begins; PreOpen starts it again on return.
 		isAction = false;
 	}
 
 	public void OnClickHowto(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		PanelHowto.SetActive(true);
 	}
 	public void OnClickLicense(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		PanelLicense.SetActive(true);
 	}
 	public void OnClickClose(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		PanelHowto.SetActive(false);
 		PanelLicense.SetActive(false);
 	}
 
 	public void OnClickCompany(){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		Application.OpenURL("market://search?q=pub:Example%20Studio");
 	}
 	public void OnClickApp(int no = 0){
-		ProjectManagerScript.PlayeEffect(Data.EFFECT_BUTTON);
+		ProjectManagerScript.PlayEffect(Data.EFFECT_BUTTON);
 		if(no == 1){
 			Application.OpenURL("market://details?id=com.example.colorpuzzle");
 		}else{

@@ -93,7 +93,7 @@ public class GameTests : Launch
         DeadEnd();
         Assert.True(Pressable("ButtonGiveup") && !Pressable("ButtonHint"));
         Player.Wait(1);
-        Assert.Equal(GameManager.PanelImppasseY + 72, Find("ImageImpasse").transform.localPosition.y);
+        Assert.Equal(GameManager.PanelImpasseY + 72, Find("ImageImpasse").transform.localPosition.y);
         Assert.Equal(Data.PANEL_GAME, Data.Instance.panel);
 
         for (var undo = 0; undo < 3; undo++)
